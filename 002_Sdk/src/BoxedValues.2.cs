@@ -191,6 +191,12 @@ public partial class BoxedValues
         private Type valueType;
         private nint address;
 
+        public PointerAccessor(nint address, Type valueType)
+        {
+            this.address = address;
+            this.valueType = valueType;
+        }
+
         public override object ToObject()
         {
             // Value types, primitives included, are marshalled as structures. The switch below is

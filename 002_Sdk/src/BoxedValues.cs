@@ -10,6 +10,58 @@ public partial class BoxedValues
 {
     private sealed partial class Int32Value : NumericBase
     {
+        private int ble;
+
+        public static IValue Add(IValue left, IValue right)
+        {
+            return new Int32Value(left.ToInt32() + right.ToInt32());
+        }
+
+        public static IValue Multiply(IValue left, IValue right)
+        {
+            return new Int32Value(left.ToInt32() * right.ToInt32());
+        }
+
+        public static IValue Divide(IValue left, IValue right)
+        {
+            return new Int32Value(left.ToInt32() / right.ToInt32());
+        }
+
+        public static IValue Modulo(IValue left, IValue right)
+        {
+            return new Int32Value(left.ToInt32() % right.ToInt32());
+        }
+
+        public static IValue Increment(IValue value)
+        {
+            return new Int32Value(value.ToInt32() + 1);
+        }
+
+        public static IValue BitwiseNand(IValue left, IValue right)
+        {
+            return new Int32Value(~(left.ToInt32() & right.ToInt32()));
+        }
+
+        public static IValue BitwiseNor(IValue left, IValue right)
+        {
+            return new Int32Value(~(left.ToInt32() | right.ToInt32()));
+        }
+
+        public static IValue ShiftLeft(IValue value, IValue shift)
+        {
+            return new Int32Value(value.ToInt32() << (shift.ToInt32() & 31));
+        }
+
+        /// <summary>
+        /// Uses the result codes of DoubleValue.Compare: 1 for equal, 16 for less, 0 otherwise.
+        /// </summary>
+        public static IValue Compare(IValue left, IValue right)
+        {
+            int first = left.ToInt32();
+            int second = right.ToInt32();
+            return new Int32Value(first == second ? 1 : first < second ? 16 : 0);
+        }
+
         public static IValue ShiftRight(IValue value, IValue shift)
         {
             // When bit value 4 of the shift operand's raw integer is set, the value is shifted as
@@ -86,6 +138,12 @@ public partial class BoxedValues
         public override Type GetValueType()
         {
             return type;
+        }
+
+        public ObjectValue2(object value, Type type)
+        {
+            boxedValue = value;
+            this.type = type;
         }
     }
 
@@ -342,6 +400,11 @@ public partial class BoxedValues
         public override float ToSingle()
         {
             return underlying.ToSingle();
+        }
+
+        public EnumOperand(Enum value)
+        {
+            SetObject(value);
         }
     }
 
@@ -663,6 +726,11 @@ public partial class BoxedValues
         {
             return inner.ToUIntPtr();
         }
+
+        public PointerValue(nint value)
+        {
+            SetObject(value);
+        }
     }
 
     private sealed partial class DoubleValue : NumericBase
@@ -695,6 +763,191 @@ public partial class BoxedValues
         public override ushort ToUInt16()
         {
             return (ushort)doubleValue;
+        }
+
+        public DoubleValue(double value)
+        {
+            doubleValue = value;
+        }
+    }
+
+    /// <summary>
+    /// Base of every value. A conversion that a value does not override throws, and the raw
+    /// integer carries flags such as bit 4 for unsigned.
+    /// </summary>
+    private abstract class IValue
+    {
+        private int rawInteger;
+
+        public int GetRawInteger()
+        {
+            return rawInteger;
+        }
+
+        public void SetRawInteger(int value)
+        {
+            rawInteger = value;
+        }
+
+        public virtual object GetFieldValue(FieldInfo field)
+        {
+            return field.GetValue(BoxedValue());
+        }
+
+        public virtual void SetFieldValue(FieldInfo field, object value)
+        {
+            // A boxed struct is changed in its box, which is then stored back.
+            object target = BoxedValue();
+            field.SetValue(target, value);
+            SetObject(target);
+        }
+
+        public virtual NumericBase ToStackValue() { throw new InvalidOperationException(); }
+        public virtual object BoxedValue() { throw new InvalidOperationException(); }
+        public virtual IValue Clone() { throw new InvalidOperationException(); }
+        public virtual void SetObject(object value) { throw new InvalidOperationException(); }
+        public virtual Type GetValueType() { throw new InvalidOperationException(); }
+        public virtual object ToObject() { throw new InvalidOperationException(); }
+        public virtual void SetValue(object value) { throw new InvalidOperationException(); }
+        public virtual object GetValue() { throw new InvalidOperationException(); }
+        public virtual Type GetFieldType() { throw new InvalidOperationException(); }
+        public virtual bool ToBoolean() { throw new InvalidOperationException(); }
+        public virtual char ToChar() { throw new InvalidOperationException(); }
+        public virtual sbyte ToSByte() { throw new InvalidOperationException(); }
+        public virtual byte ToByte() { throw new InvalidOperationException(); }
+        public virtual short ToInt16() { throw new InvalidOperationException(); }
+        public virtual ushort ToUInt16() { throw new InvalidOperationException(); }
+        public virtual int ToInt32() { throw new InvalidOperationException(); }
+        public virtual uint ToUInt32() { throw new InvalidOperationException(); }
+        public virtual long ToInt64() { throw new InvalidOperationException(); }
+        public virtual ulong ToUInt64() { throw new InvalidOperationException(); }
+        public virtual float ToSingle() { throw new InvalidOperationException(); }
+        public virtual double ToDouble() { throw new InvalidOperationException(); }
+        public virtual nint ToIntPtr() { throw new InvalidOperationException(); }
+        public virtual nuint ToUIntPtr() { throw new InvalidOperationException(); }
+    }
+
+    /// <summary>
+    /// A value in the numeric form that the stack holds, so it goes on the stack as itself.
+    /// </summary>
+    private abstract class NumericBase : IValue
+    {
+        public override NumericBase ToStackValue()
+        {
+            return this;
+        }
+    }
+
+    /// <summary>
+    /// A value that always counts as true.
+    /// </summary>
+    private abstract class AlwaysTrueValue : IValue
+    {
+        public override bool ToBoolean()
+        {
+            return true;
+        }
+    }
+
+    private abstract class IEntryList
+    {
+        public abstract int GetIndex();
+
+        public abstract void SetIndex(int value);
+    }
+
+    private sealed class CacheEntry
+    {
+        private int highValue;
+
+        public int GetHighValue()
+        {
+            return highValue;
+        }
+    }
+
+    private sealed class LongValue : NumericBase
+    {
+        private long longValue;
+
+        public LongValue(long value)
+        {
+            longValue = value;
+        }
+
+        public override long ToInt64()
+        {
+            return longValue;
+        }
+
+        public override ulong ToUInt64()
+        {
+            return (ulong)longValue;
+        }
+
+        public static IValue Add(IValue left, IValue right)
+        {
+            return new LongValue(left.ToInt64() + right.ToInt64());
+        }
+
+        public static IValue Multiply(IValue left, IValue right)
+        {
+            return new LongValue(left.ToInt64() * right.ToInt64());
+        }
+
+        public static IValue Divide(IValue left, IValue right)
+        {
+            return new LongValue(left.ToInt64() / right.ToInt64());
+        }
+
+        public static IValue Remainder(IValue left, IValue right)
+        {
+            return new LongValue(left.ToInt64() % right.ToInt64());
+        }
+
+        public static IValue BitwiseNand(IValue left, IValue right)
+        {
+            return new LongValue(~(left.ToInt64() & right.ToInt64()));
+        }
+
+        public static IValue BitwiseNor(IValue left, IValue right)
+        {
+            return new LongValue(~(left.ToInt64() | right.ToInt64()));
+        }
+
+        public static IValue ShiftLeft(IValue value, IValue shift)
+        {
+            return new LongValue(value.ToInt64() << (shift.ToInt32() & 63));
+        }
+
+        /// <summary>
+        /// Like Int32Value.ShiftRight: unsigned when bit 4 of the shift's raw integer is set.
+        /// </summary>
+        public static IValue ShiftRight(IValue value, IValue shift)
+        {
+            if ((shift.GetRawInteger() & 4) != 0)
+                return new LongValue((long)(value.ToUInt64() >> (shift.ToInt32() & 63)));
+            return new LongValue(value.ToInt64() >> (shift.ToInt32() & 63));
+        }
+
+        /// <summary>
+        /// Uses the result codes of DoubleValue.Compare: 1 for equal, 16 for less, 0 otherwise.
+        /// </summary>
+        public static IValue Compare(IValue left, IValue right)
+        {
+            long first = left.ToInt64();
+            long second = right.ToInt64();
+            return new Int32Value(first == second ? 1 : first < second ? 16 : 0);
+        }
+
+        /// <summary>
+        /// The same 64 bits, marked unsigned with bit 4 of the raw integer.
+        /// </summary>
+        public static IValue WrapUnsigned(IValue value)
+        {
+            IValue wrapped = new LongValue(value.ToInt64());
+            wrapped.SetRawInteger(4);
+            return wrapped;
         }
     }
 }

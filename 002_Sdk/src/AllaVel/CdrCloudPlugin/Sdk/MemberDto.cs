@@ -1,0 +1,9 @@
+namespace AllaVel.CdrCloudPlugin.Sdk
+{
+    /// <summary>
+    /// 会员Dto
+    /// </summary>
+    public class MemberDto
+    {
+    }
+}
