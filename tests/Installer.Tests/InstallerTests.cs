@@ -109,11 +109,11 @@ namespace Installer.Tests
         }
 
         [Fact]
-        public void LogMessage_WritesUnderTheLogPathFromAnotherThreadBeforeInitLog()
+        public async Task LogMessage_WritesUnderTheLogPathFromAnotherThreadBeforeInitLog()
         {
             string line = "scan " + Guid.NewGuid().ToString("N");
 
-            Task.Run(() => LogUtil.LogMessage(line)).Wait();
+            await Task.Run(() => LogUtil.LogMessage(line));
 
             Assert.Contains(Directory.GetFiles(CcpPathConstant.CCP_LOG_PATH),
                 file => File.ReadAllText(file).Contains(line));
