@@ -45,8 +45,8 @@ namespace Uninstaller.Tests
         public void PostJson_DeliversTheBodyAndReturnsTheReply()
         {
             string received = null;
-            string reply = RunListener(200, body => received = body, () =>
-                HttpRequestUtil.PostJson(prefix + "uninstall", "{\"reason\":\"慢\"}"));
+            string reply = RunListener(200, body => received = body, url =>
+                HttpRequestUtil.PostJson(url + "uninstall", "{\"reason\":\"慢\"}"));
 
             Assert.Equal("{\"reason\":\"慢\"}", received);
             Assert.Equal("{\"code\":0}", reply);
@@ -56,7 +56,7 @@ namespace Uninstaller.Tests
         public void PostJson_ThrowsOnAnErrorStatus()
         {
             Assert.Throws<WebException>(() =>
-                RunListener(500, body => { }, () => HttpRequestUtil.PostJson(prefix + "uninstall", "{}")));
+                RunListener(500, body => { }, url => HttpRequestUtil.PostJson(url + "uninstall", "{}")));
         }
 
         [Fact]
@@ -82,18 +82,17 @@ namespace Uninstaller.Tests
             }
         }
 
-        private string prefix;
-
         /// <summary>
-        /// Serves one request on 127.0.0.1 with the given status and {"code":0}, while the call runs.
+        /// Serves one request on 127.0.0.1 with the given status and {"code":0}, while the call runs
+        /// against the listener's URL.
         /// </summary>
-        private string RunListener(int status, Action<string> onBody, Func<string> call)
+        private static string RunListener(int status, Action<string> onBody, Func<string, string> call)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            prefix = "http://127.0.0.1:" + port + "/";
+            string prefix = "http://127.0.0.1:" + port + "/";
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add(prefix);
@@ -110,7 +109,7 @@ namespace Uninstaller.Tests
                 });
                 try
                 {
-                    return call();
+                    return call(prefix);
                 }
                 finally
                 {
