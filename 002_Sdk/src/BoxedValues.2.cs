@@ -29,8 +29,8 @@ public partial class BoxedValues
                 // Values at or above 2^63 overflow the long cast, so subtract 2^63 first, convert,
                 // and add it back as the top bit. Example: 1.5e19 becomes 1.5e19 - 9.22e18 ≈
                 // 5.78e18 as a long, plus 2^63.
-                if ((double)result >= 9.223372036854776e+18)
-                    result = (ulong)((double)(long)result - 9.223372036854776e+18) + 9223372036854775808ul;
+                if (number >= 9.223372036854776e+18)
+                    result = (ulong)(long)(number - 9.223372036854776e+18) + 9223372036854775808ul;
             }
             else if (!(number > -9.223372036854778e+18 && number < 9.223372036854776e+18))
             {

@@ -32,19 +32,14 @@ public partial class BoxedValues
             return new Int32Value(left.ToInt32() % right.ToInt32());
         }
 
-        public static IValue Increment(IValue value)
+        public static IValue Negate(IValue value)
         {
-            return new Int32Value(value.ToInt32() + 1);
+            return new Int32Value(-value.ToInt32());
         }
 
         public static IValue BitwiseNand(IValue left, IValue right)
         {
             return new Int32Value(~(left.ToInt32() & right.ToInt32()));
-        }
-
-        public static IValue BitwiseNor(IValue left, IValue right)
-        {
-            return new Int32Value(~(left.ToInt32() | right.ToInt32()));
         }
 
         public static IValue ShiftLeft(IValue value, IValue shift)
@@ -433,11 +428,11 @@ public partial class BoxedValues
             // Records the logical depth that TruncateToCount later trims back to.
             count = value;
 
-            // Inserts as many nulls as the new count at the front, so slots that already existed
-            // move up by that many positions.
+            // Appends as many nulls as the new count at the end, so slots that already existed
+            // keep their positions and TruncateToCount keeps them.
             for (int index = 0; index < count; index++)
             {
-                items.Insert(0, null);
+                items.Add(null);
             }
         }
 
@@ -523,11 +518,11 @@ public partial class BoxedValues
         {
             if (IntPtr.Size != 4)
             {
-                return LongValue.BitwiseNor(left, right);
+                return LongValue.Add(left, right);
             }
             else
             {
-                return Int32Value.BitwiseNor(left, right);
+                return Int32Value.Add(left, right);
             }
         }
 
@@ -674,11 +669,11 @@ public partial class BoxedValues
         {
             if (IntPtr.Size != 4)
             {
-                return LongValue.WrapUnsigned(value);
+                return LongValue.Negate(value);
             }
             else
             {
-                return Int32Value.Increment(value);
+                return Int32Value.Negate(value);
             }
         }
 
@@ -910,11 +905,6 @@ public partial class BoxedValues
             return new LongValue(~(left.ToInt64() & right.ToInt64()));
         }
 
-        public static IValue BitwiseNor(IValue left, IValue right)
-        {
-            return new LongValue(~(left.ToInt64() | right.ToInt64()));
-        }
-
         public static IValue ShiftLeft(IValue value, IValue shift)
         {
             return new LongValue(value.ToInt64() << (shift.ToInt32() & 63));
@@ -940,14 +930,9 @@ public partial class BoxedValues
             return new Int32Value(first == second ? 1 : first < second ? 16 : 0);
         }
 
-        /// <summary>
-        /// The same 64 bits, marked unsigned with bit 4 of the raw integer.
-        /// </summary>
-        public static IValue WrapUnsigned(IValue value)
+        public static IValue Negate(IValue value)
         {
-            IValue wrapped = new LongValue(value.ToInt64());
-            wrapped.SetRawInteger(4);
-            return wrapped;
+            return new LongValue(-value.ToInt64());
         }
     }
 }
