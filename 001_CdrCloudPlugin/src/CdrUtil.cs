@@ -170,6 +170,7 @@ namespace CdrCloudPlugin
                                 exeSet.Add(exePath);
                             }
                         }
+                        commandKey.Close();
                     }
                 }
                 catch (Exception)

@@ -23,7 +23,8 @@ namespace CdrCloudPlugin
                 // 方法1：使用主板序列号（推荐）
                 string boardSerial = GetWmiProperty("Win32_BaseBoard", "SerialNumber");
                 // Each lookup returns an empty string on failure instead of throwing, so an empty
-                // board serial switches the combination to CPU ID plus disk serial.
+                // board serial switches the combination to CPU ID plus disk serial, and when those
+                // are empty too, to the fallback below.
                 string boardProduct = GetWmiProperty("Win32_BaseBoard", "Product");
                 string boardManufacturer = GetWmiProperty("Win32_BaseBoard", "Manufacturer");
 
@@ -35,7 +36,8 @@ namespace CdrCloudPlugin
 
                 // 组合多个特征值
                 deviceInfo = !string.IsNullOrEmpty(boardSerial) ? 
-                    (boardSerial + boardProduct + boardManufacturer + "Uo5L") : (cpuId + diskSerial + "Uo5L");
+                    (boardSerial + boardProduct + boardManufacturer + "Uo5L") :
+                    !string.IsNullOrEmpty(cpuId + diskSerial) ? (cpuId + diskSerial + "Uo5L") : GetFallbackDeviceInfo();
             }
             catch
             {

@@ -234,7 +234,9 @@ namespace CdrCloudPlugin
             catch (Exception ex)
             {
                 // Only UnauthorizedAccessException counts as no access. Other I/O errors land
-                // here, where the message is shown but the flag keeps the admin check's value.
+                // here, where the message is shown and the check fails as well.
+                SetErrorIcon(lblUserRoleResult);
+                isValidUserRole = false;
                 LogUtil.LogMessage("检查文件复制权限发生异常：" + ex.Message + "，堆栈信息：" + ex.StackTrace);
                 MsgUtil.Error("检查文件复制权限发生异常：" + ex.Message);
             }

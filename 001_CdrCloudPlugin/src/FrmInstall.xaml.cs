@@ -523,12 +523,11 @@ namespace CdrCloudPlugin
 
                         // Strips the exe name to get the program folder. The dialog filter only
                         // offers files named CorelDRW.exe.
-                        string path = dlg.FileName.Replace("\\CorelDRW.exe", "");
+                        string path = Path.GetDirectoryName(dlg.FileName);
 
                         for (int i = 0; i < ListCdrVersion.Items.Count; i++)
                         {
-                            // Only rows whose Tag is a CdrPathDto are compared. Manually added
-                            // rows keep their path on the check box, not the row.
+                            // Every row's Tag is a CdrPathDto, manually added rows included.
                             CdrPathDto item = ((ListBoxItem)ListCdrVersion.Items[i]).Tag as CdrPathDto;
                             if (item == null)
                             {
@@ -550,6 +549,7 @@ namespace CdrCloudPlugin
                         DirectoryInfo pDirInfo = dirInfo.Parent.Parent;
 
                         ListBoxItem row = new ListBoxItem();
+                        row.Tag = new CdrPathDto { name = pDirInfo.Name, exePath = filename, programPath = path };
                         CheckBox chk = new CheckBox();
                         chk.Content = pDirInfo.Name;
                         chk.Tag = path;

@@ -65,7 +65,7 @@ namespace CdrCloudPlugin
                     Verb = "open"
                 };
 
-                Process.Start(procInfo);
+                Process.Start(procInfo)?.Dispose();
                 return true;
             }
             catch (Exception ex) when (IsNoAssociationError(ex))
@@ -95,7 +95,7 @@ namespace CdrCloudPlugin
                         UseShellExecute = false
                     };
 
-                    Process.Start(startInfo);
+                    Process.Start(startInfo)?.Dispose();
                     return true;
                 }
                 catch (Exception)
@@ -117,7 +117,7 @@ namespace CdrCloudPlugin
                     UseShellExecute = false
                 };
 
-                Process.Start(explorerStartInfo);
+                Process.Start(explorerStartInfo)?.Dispose();
             }
             catch (Exception ex)
             {

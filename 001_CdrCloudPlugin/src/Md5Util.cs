@@ -17,6 +17,7 @@ namespace CdrCloudPlugin
             // differently on machines with other locales.
             byte[] bytes = Encoding.Default.GetBytes(input);
             byte[] array = mD5.ComputeHash(bytes);
+            mD5.Dispose();
             StringBuilder stringBuilder = new StringBuilder();
             for (int i = 0; i < array.Length; i++)
             {

@@ -29,13 +29,14 @@ namespace CdrCloudPlugin
             request.Proxy = null;
 
             // response
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-
-            // response stream
-            Stream stream = response.GetResponseStream();
-            StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-            result = streamReader.ReadToEnd();
-            streamReader.Close();
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                // response stream
+                Stream stream = response.GetResponseStream();
+                StreamReader streamReader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
+                result = streamReader.ReadToEnd();
+                streamReader.Close();
+            }
 
             return result;
         }

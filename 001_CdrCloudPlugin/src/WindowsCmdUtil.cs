@@ -18,8 +18,8 @@ namespace CdrCloudPlugin
             var temp = Path.GetTempFileName();
             // 确保是bat后缀, 否则不能在cmd中运行
             var tempFile = temp;
-            // GetTempFileName creates a ".tmp" file. The ".bat" path is a different file, so the
-            // empty ".tmp" file is left behind.
+            // GetTempFileName creates a ".tmp" file. The ".bat" path is a different file, so both
+            // are deleted once the batch has finished.
             if (!temp.EndsWith(".bat"))
             {
                 tempFile = temp.Substring(0, temp.LastIndexOf("."));
@@ -45,9 +45,11 @@ namespace CdrCloudPlugin
             process.StartInfo.FileName = tempFile;
             process.StartInfo.CreateNoWindow = true;
             process.Start();
-            // This blocks the caller until the batch finishes. The batch file is not deleted
-            // afterwards.
+            // This blocks the caller until the batch finishes.
             process.WaitForExit();
+            process.Dispose();
+            File.Delete(tempFile);
+            File.Delete(temp);
         }
     }
 }

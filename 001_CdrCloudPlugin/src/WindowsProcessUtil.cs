@@ -14,11 +14,14 @@ namespace CdrCloudPlugin
         {
             foreach (var process in Process.GetProcesses())
             {
-                // Contains is a case-sensitive substring match, so "cdr" also matches any process
-                // whose name merely includes it.
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    return true;
+                    // Contains is a case-sensitive substring match, so "cdr" also matches any
+                    // process whose name merely includes it.
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -31,11 +34,14 @@ namespace CdrCloudPlugin
         {
             foreach (var process in Process.GetProcesses())
             {
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    // Every matching process is killed, not just the first. Kill throws if access
-                    // is denied or the process has already exited.
-                    process.Kill();
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        // Every matching process is killed, not just the first. Kill throws if
+                        // access is denied or the process has already exited.
+                        process.Kill();
+                    }
                 }
             }
         }

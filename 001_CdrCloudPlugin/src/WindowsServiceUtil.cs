@@ -86,7 +86,7 @@ namespace CdrCloudPlugin
             // Quotes are stripped from the name and null becomes an empty name, so the argument
             // stays one quoted token. The process is started and not awaited, so the service may
             // still exist when this returns.
-            Process.Start("sc", "delete \"" + (serviceName ?? "").Replace("\"", "") + "\"");
+            Process.Start("sc", "delete \"" + (serviceName ?? "").Replace("\"", "") + "\"")?.Dispose();
         }
     }
 }

@@ -109,6 +109,13 @@ namespace Installer.Tests
         }
 
         [Fact]
+        public void ComputeDeviceId_WithoutHardwareDataFallsBackToThisMachinesData()
+        {
+            // No WMI here, so every hardware lookup comes back empty.
+            Assert.NotEqual(Md5Util.GetMd5OfString("Uo5L"), DeviceIdUtil.ComputeDeviceId());
+        }
+
+        [Fact]
         public async Task LogMessage_WritesUnderTheLogPathFromAnotherThreadBeforeInitLog()
         {
             string line = "scan " + Guid.NewGuid().ToString("N");
