@@ -9,9 +9,12 @@ namespace CdrCloudPlugin
             Process[] processes = Process.GetProcesses();
             foreach (var process in processes)
             {
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    return true;
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -22,9 +25,12 @@ namespace CdrCloudPlugin
             Process[] processes = Process.GetProcesses();
             foreach (var process in processes)
             {
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    process.Kill();
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        process.Kill();
+                    }
                 }
             }
         }

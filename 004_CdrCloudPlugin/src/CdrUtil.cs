@@ -72,9 +72,8 @@ namespace CdrCloudPlugin
             foreach (string cdrNo in cdrRegKeyMapping.Keys)
             {
                 string childKeyPathName = cdrRegKeyMapping[cdrNo];
-                // Opened for writing because the second argument is true. The result is null when
-                // the key does not exist.
-                Microsoft.Win32.RegistryKey childKey = rootKey.OpenSubKey(childKeyPathName, true);
+                // Opened read-only. The result is null when the key does not exist.
+                Microsoft.Win32.RegistryKey childKey = rootKey.OpenSubKey(childKeyPathName);
                 if (childKey != null)
                 {
                     //获取对应子项下默认名的值
@@ -91,6 +90,7 @@ namespace CdrCloudPlugin
                             cdrAppList.Add(cdrNo, cdrFile.Directory.FullName);
                         }
                     }
+                    childKey.Close();
                 }
             }
             return cdrAppList;

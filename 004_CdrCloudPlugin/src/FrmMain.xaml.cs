@@ -100,7 +100,7 @@ namespace CdrCloudPlugin
 
         /// <summary>
         /// Steps run in a fixed order: gateway processes first, then the service, then the plugin
-        /// folder in each host install, then the shared data folders, then feedback. Each step
+        /// folder in each host install, then feedback, then the shared data folders. Each step
         /// swallows its own errors, so the catch below sees only what escapes them.
         /// </summary>
         private void BtnNext_Click(object sender, RoutedEventArgs e)
@@ -128,10 +128,10 @@ namespace CdrCloudPlugin
                 RemoveGateway();
                 //删除CdrCloudPlugin插件目录
                 RemoveCcpPluginDirInCdr();
+                //提交反馈，在删除数据目录前读取机器码和账号
+                SubmitFeedback();
                 //删除残留dll
                 RemoveCcpDir();
-                //提交反馈
-                SubmitFeedback();
                 MessageBox.Show("卸载完成，感谢您的支持！欢迎再次使用新版本。\n\n如果 CorelDRAW 软件中有残留工具栏，请按住F8重启该 CorelDRAW 软件，在弹出的对话中选择重置工作区，即可解决！");
                 CreateAndOpenHtmlFileInDesktop();
                 // The delete script waits two seconds, and the kill right after must finish within
@@ -384,12 +384,12 @@ namespace CdrCloudPlugin
                 }
              
 
-                // The JSON is built by hand. User-typed fields go through EscapeJson, so a reason
-                // of say "hi" is sent as say \"hi\".
+                // The JSON is built by hand. User-typed fields and the files' contents go through
+                // EscapeJson, so a reason of say "hi" is sent as say \"hi\".
                 string jsonText = "{";
                 jsonText += "\"username\":\"" + EscapeJson(username) + "\",";
                 jsonText += "\"appVersion\":\"" + appVersion + "\",";
-                jsonText += "\"machineCode\":\"" + machineCode + "\",";
+                jsonText += "\"machineCode\":\"" + EscapeJson(machineCode) + "\",";
                 jsonText += "\"osName\":\"" + osName + "\",";
                 jsonText += "\"osVersion\":\"" + osVersion + "\",";
                 jsonText += "\"osBit\":\"" + osBit + "\",";

@@ -16,7 +16,7 @@ namespace CdrCloudPlugin
             request.Timeout = 8000; // ms
             request.Method = "POST";
             request.Proxy = null;
-            request.ContentType = "application/json;charset:utf-8";
+            request.ContentType = "application/json;charset=utf-8";
             //设置Post数据
             byte[] arrayPostData = Encoding.UTF8.GetBytes(json);
             Stream stream;
@@ -26,13 +26,15 @@ namespace CdrCloudPlugin
                 stream.Write(arrayPostData, 0, arrayPostData.Length);
             }
             //获取响应结果
-            HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            Stream responseStream = response.GetResponseStream();
-            //解析响应
-            StreamReader responseStreamReader = new StreamReader(responseStream, Encoding.UTF8);
-            string jsonText = responseStreamReader.ReadToEnd();
-            responseStreamReader.Close();
-            return jsonText;
+            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            {
+                Stream responseStream = response.GetResponseStream();
+                //解析响应
+                StreamReader responseStreamReader = new StreamReader(responseStream, Encoding.UTF8);
+                string jsonText = responseStreamReader.ReadToEnd();
+                responseStreamReader.Close();
+                return jsonText;
+            }
         }
     }
 }

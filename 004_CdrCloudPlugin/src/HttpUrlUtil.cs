@@ -97,7 +97,7 @@ namespace CdrCloudPlugin
                         Process.Start(new ProcessStartInfo
                         {
                             FileName = browserPath,
-                            Arguments = target,
+                            Arguments = "\"" + target + "\"",
                             UseShellExecute = false
                         });
                         return true;
@@ -119,7 +119,7 @@ namespace CdrCloudPlugin
                 Process.Start(new ProcessStartInfo
                 {
                     FileName = "explorer.exe",
-                    Arguments = target,
+                    Arguments = "\"" + target + "\"",
                     UseShellExecute = false
                 });
             }

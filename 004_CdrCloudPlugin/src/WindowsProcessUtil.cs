@@ -20,9 +20,12 @@ namespace CdrCloudPlugin
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    return true;
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -33,9 +36,12 @@ namespace CdrCloudPlugin
             Process[] processes = Process.GetProcesses();
             foreach (Process process in processes)
             {
-                if (process.ProcessName.Contains(processName))
+                using (process)
                 {
-                    process.Kill();
+                    if (process.ProcessName.Contains(processName))
+                    {
+                        process.Kill();
+                    }
                 }
             }
         }

@@ -76,7 +76,7 @@ namespace CdrCloudPlugin
         public static void UninstallService(string serviceName)
         {
             // Starts sc and returns at once, without waiting for it or checking its result.
-            Process.Start("sc", "delete " + serviceName);
+            Process.Start("sc", "delete " + serviceName)?.Dispose();
         }
     }
 }
