@@ -269,7 +269,8 @@ namespace CdrCloudPlugin
                 };
                 Process proc = new Process { StartInfo = psi };
                 proc.Start();
-                proc.WaitForExit();
+                // 等待解压时继续处理界面消息，状态文字才能显示
+                while (!proc.WaitForExit(100)) DispatcherUtil.DoEvents();
                 if (proc.ExitCode == 0)
                 {
                     StatusText.Content = "解压完成，准备开始自动安装";
