@@ -22,16 +22,24 @@ namespace CdrCloudPlugin
          */
         public static bool IsServiceInstalled(string serviceName)
         {
-            foreach (var service in ServiceController.GetServices())
+            var services = ServiceController.GetServices();
+            try
             {
-                // Equals is ordinal and case-sensitive, so the name must match the service's
-                // ServiceName exactly, not its display name.
-                if (service.ServiceName.Equals(serviceName))
+                foreach (var service in services)
                 {
-                    return true;
+                    // Equals is ordinal and case-sensitive, so the name must match the service's
+                    // ServiceName exactly, not its display name.
+                    if (service.ServiceName.Equals(serviceName))
+                    {
+                        return true;
+                    }
                 }
+                return false;
             }
-            return false;
+            finally
+            {
+                DisposeAll(services);
+            }
         }
 
         /**
@@ -39,18 +47,26 @@ namespace CdrCloudPlugin
          */
         public static bool IsServiceRunning(string serviceName)
         {
-            foreach (var service in ServiceController.GetServices())
+            var services = ServiceController.GetServices();
+            try
             {
-                if (service.ServiceName.Equals(serviceName))
+                foreach (var service in services)
                 {
-                    // A service that is starting, paused or stopping counts as not running.
-                    if (service.Status == ServiceControllerStatus.Running)
+                    if (service.ServiceName.Equals(serviceName))
                     {
-                        return true;
+                        // A service that is starting, paused or stopping counts as not running.
+                        if (service.Status == ServiceControllerStatus.Running)
+                        {
+                            return true;
+                        }
                     }
                 }
+                return false;
             }
-            return false;
+            finally
+            {
+                DisposeAll(services);
+            }
         }
 
         /**
@@ -59,22 +75,41 @@ namespace CdrCloudPlugin
         public static void StopService(string serviceName)
         {
             ServiceController scToStop = null;
-            foreach (var service in ServiceController.GetServices())
+            var services = ServiceController.GetServices();
+            try
             {
-                if (service.ServiceName.Equals(serviceName))
+                foreach (var service in services)
                 {
-                    if (service.Status == ServiceControllerStatus.Running)
+                    if (service.ServiceName.Equals(serviceName))
                     {
-                        scToStop = service;
-                        break;
+                        if (service.Status == ServiceControllerStatus.Running)
+                        {
+                            scToStop = service;
+                            break;
+                        }
                     }
                 }
+                if (scToStop != null)
+                {
+                    // Stop only sends the request and does not wait for the stopped state. Only a
+                    // running service is stopped; a missing or already stopped one is a silent no-op.
+                    scToStop.Stop();
+                }
             }
-            if (scToStop != null)
+            finally
             {
-                // Stop only sends the request and does not wait for the stopped state. Only a
-                // running service is stopped; a missing or already stopped one is a silent no-op.
-                scToStop.Stop();
+                DisposeAll(services);
+            }
+        }
+
+        /**
+         * 释放服务列表中的每个服务句柄
+         */
+        private static void DisposeAll(ServiceController[] services)
+        {
+            foreach (var service in services)
+            {
+                service.Dispose();
             }
         }
 

@@ -17,14 +17,21 @@ namespace CdrCloudPlugin
         public static bool IsServiceInstalled(string serviceName)
         {
             ServiceController[] services = ServiceController.GetServices();
-            foreach (ServiceController service in services)
+            try
             {
-                if (service.ServiceName.Equals(serviceName))
+                foreach (ServiceController service in services)
                 {
-                    return true;
+                    if (service.ServiceName.Equals(serviceName))
+                    {
+                        return true;
+                    }
                 }
+                return false;
             }
-            return false;
+            finally
+            {
+                DisposeAll(services);
+            }
         }
 
         /// <summary>
@@ -35,14 +42,21 @@ namespace CdrCloudPlugin
         public static bool IsServiceRunning(string serviceName)
         {
             ServiceController[] services = ServiceController.GetServices();
-            foreach (ServiceController service in services)
+            try
             {
-                if (service.ServiceName.Equals(serviceName) && service.Status == ServiceControllerStatus.Running)
+                foreach (ServiceController service in services)
                 {
-                    return true;
+                    if (service.ServiceName.Equals(serviceName) && service.Status == ServiceControllerStatus.Running)
+                    {
+                        return true;
+                    }
                 }
+                return false;
             }
-            return false;
+            finally
+            {
+                DisposeAll(services);
+            }
         }
 
         /// <summary>
@@ -53,19 +67,37 @@ namespace CdrCloudPlugin
         {
             ServiceController targetService = null;
             ServiceController[] services = ServiceController.GetServices();
-            foreach (ServiceController service in services)
+            try
             {
-                if (service.ServiceName.Equals(serviceName) && service.Status == ServiceControllerStatus.Running)
+                foreach (ServiceController service in services)
                 {
-                    targetService = service;
-                    break;
+                    if (service.ServiceName.Equals(serviceName) && service.Status == ServiceControllerStatus.Running)
+                    {
+                        targetService = service;
+                        break;
+                    }
+                }
+                if (targetService != null)
+                {
+                    // Stop only requests the stop and returns, so callers poll IsServiceRunning
+                    // afterwards. Only a service that is Running is targeted.
+                    targetService.Stop();
                 }
             }
-            if (targetService != null)
+            finally
             {
-                // Stop only requests the stop and returns, so callers poll IsServiceRunning
-                // afterwards. Only a service that is Running is targeted.
-                targetService.Stop();
+                DisposeAll(services);
+            }
+        }
+
+        /// <summary>
+        /// 释放服务列表中的每个服务句柄
+        /// </summary>
+        private static void DisposeAll(ServiceController[] services)
+        {
+            foreach (ServiceController service in services)
+            {
+                service.Dispose();
             }
         }
 
