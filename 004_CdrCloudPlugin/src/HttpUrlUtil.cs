@@ -73,7 +73,7 @@ namespace CdrCloudPlugin
                     UseShellExecute = true,
                     Verb = "open"
                 };
-                Process.Start(startInfo);
+                Process.Start(startInfo)?.Dispose();
                 return true;
             }
             catch (Exception ex) when (IsNoAssociationError(ex))
@@ -99,7 +99,7 @@ namespace CdrCloudPlugin
                             FileName = browserPath,
                             Arguments = "\"" + target + "\"",
                             UseShellExecute = false
-                        });
+                        })?.Dispose();
                         return true;
                     }
                     catch (Exception)
@@ -121,7 +121,7 @@ namespace CdrCloudPlugin
                     FileName = "explorer.exe",
                     Arguments = "\"" + target + "\"",
                     UseShellExecute = false
-                });
+                })?.Dispose();
             }
             catch (Exception fallbackEx)
             {
