@@ -11,7 +11,7 @@ using System.Windows.Threading;
 namespace CdrCloudPlugin
 {
     /// <summary>
-    /// frmMain.xaml 的交互逻辑
+    /// FrmMain.xaml 的交互逻辑
     /// </summary>
     public partial class FrmMain : Window
     {
