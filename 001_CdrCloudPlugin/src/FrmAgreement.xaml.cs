@@ -75,10 +75,10 @@ namespace CdrCloudPlugin
             try
             {
                 // 关闭当前应用进程
-                Process currectProcess = Process.GetCurrentProcess();//获取当前进程
+                Process currentProcess = Process.GetCurrentProcess();//获取当前进程
                 // Kill ends the process at once, without closing windows or running shutdown
                 // handlers.
-                currectProcess.Kill();//关闭进程
+                currentProcess.Kill();//关闭进程
             }
             catch (Exception ex)
             {
@@ -118,8 +118,8 @@ namespace CdrCloudPlugin
             try
             {
                 // 关闭当前应用进程
-                Process currectProcess = Process.GetCurrentProcess();//获取当前进程
-                currectProcess.Kill();//关闭进程
+                Process currentProcess = Process.GetCurrentProcess();//获取当前进程
+                currentProcess.Kill();//关闭进程
             }
             catch (Exception ex)
             {

@@ -696,23 +696,23 @@ namespace CdrCloudPlugin
             ListBoxItem row = new ListBoxItem();
             row.Margin = new Thickness(5, 5, 5, 0);
 
-            WrapPanel panel2 = new WrapPanel();
-            Image img1 = new Image();
-            img1.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Resources/icon_arrow_right_16x16.png", UriKind.Relative));
-            img1.Visibility = Visibility.Visible;
-            img1.Width = 16;
-            img1.Height = 16;
-            img1.Margin = new Thickness(0, 0, 0, 0);
-            RenderOptions.SetBitmapScalingMode(img1, BitmapScalingMode.HighQuality);
+            WrapPanel panel = new WrapPanel();
+            Image imgLoading = new Image();
+            imgLoading.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Resources/icon_arrow_right_16x16.png", UriKind.Relative));
+            imgLoading.Visibility = Visibility.Visible;
+            imgLoading.Width = 16;
+            imgLoading.Height = 16;
+            imgLoading.Margin = new Thickness(0, 0, 0, 0);
+            RenderOptions.SetBitmapScalingMode(imgLoading, BitmapScalingMode.HighQuality);
 
             Label lblAdd = new Label();
             lblAdd.Content = "正在加载CDR软件列表，请稍后...";
             lblAdd.HorizontalContentAlignment = HorizontalAlignment.Center;
             lblAdd.Foreground = Brushes.Gray;
 
-            panel2.Children.Add(img1);           
-            panel2.Children.Add(lblAdd);
-            row.Content = panel2;
+            panel.Children.Add(imgLoading);           
+            panel.Children.Add(lblAdd);
+            row.Content = panel;
             return row;
         }
 

@@ -12,16 +12,16 @@ namespace CdrCloudPlugin
     {
         public static string GetMd5OfString(string input)
         {
-            MD5 mD5 = MD5.Create();
+            MD5 md5 = MD5.Create();
             // Encoding.Default is the machine's ANSI code page, so non-ASCII input can hash
             // differently on machines with other locales.
             byte[] bytes = Encoding.Default.GetBytes(input);
-            byte[] array = mD5.ComputeHash(bytes);
-            mD5.Dispose();
+            byte[] hash = md5.ComputeHash(bytes);
+            md5.Dispose();
             StringBuilder stringBuilder = new StringBuilder();
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < hash.Length; i++)
             {
-                stringBuilder.Append(array[i].ToString("x2"));
+                stringBuilder.Append(hash[i].ToString("x2"));
             }
             return stringBuilder.ToString();
         }

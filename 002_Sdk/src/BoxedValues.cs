@@ -10,7 +10,7 @@ public partial class BoxedValues
 {
     private sealed partial class Int32Value : NumericBase
     {
-        private int ble;
+        private int intValue;
 
         public static IValue Add(IValue left, IValue right)
         {
@@ -74,22 +74,22 @@ public partial class BoxedValues
 
         public override int ToInt32()
         {
-            return ble;
+            return intValue;
         }
 
         public override ulong ToUInt64()
         {
             // The cast to uint zero-extends, so -1 becomes 4294967295 rather than ulong.MaxValue.
-            return (uint)ble;
+            return (uint)intValue;
         }
 
         public Int32Value(int value)
         {
-            ble = value;
+            intValue = value;
         }
     }
 
-    private sealed partial class ObjectValue2 : IValue
+    private sealed partial class BoxedPointerValue : IValue
     {
         private Type type;
         private object boxedValue;
@@ -122,7 +122,7 @@ public partial class BoxedValues
 
         public override IValue Clone()
         {
-            return new ObjectValue2(boxedValue, type);
+            return new BoxedPointerValue(boxedValue, type);
         }
 
         public override void SetObject(object value)
@@ -135,7 +135,7 @@ public partial class BoxedValues
             return type;
         }
 
-        public ObjectValue2(object value, Type type)
+        public BoxedPointerValue(object value, Type type)
         {
             boxedValue = value;
             this.type = type;

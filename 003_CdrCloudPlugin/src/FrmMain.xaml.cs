@@ -24,8 +24,8 @@ namespace CdrCloudPlugin
         private long serverFileSize;
         private DateTime startTime;
 
-        // 当前应用程序版本
-        private string currentVersion;
+        // 要更新到的版本，读自升级信息文件
+        private string newVersion;
 
         public FrmMain()
         {
@@ -99,14 +99,14 @@ namespace CdrCloudPlugin
                     return;
                 }
 
-                currentVersion = File.ReadAllText(updateInfoFilePath);
-                lblNewVersion.Content = $"版本号：{currentVersion}";
-                lblNewVersionPath.Content = $"下载到：桌面 → 超平面云插件_{currentVersion}_安装包.exe";
+                newVersion = File.ReadAllText(updateInfoFilePath);
+                lblNewVersion.Content = $"版本号：{newVersion}";
+                lblNewVersionPath.Content = $"下载到：桌面 → 超平面云插件_{newVersion}_安装包.exe";
 
                 var versionPlaceholder = "{版本号}";
-                updateUrl = updateUrl.Replace(versionPlaceholder, currentVersion);
-                tempFilePath = tempFilePath.Replace(versionPlaceholder, currentVersion);
-                extractPath = extractPath.Replace(versionPlaceholder, currentVersion);
+                updateUrl = updateUrl.Replace(versionPlaceholder, newVersion);
+                tempFilePath = tempFilePath.Replace(versionPlaceholder, newVersion);
+                extractPath = extractPath.Replace(versionPlaceholder, newVersion);
 
                 // 首先检查文件是否已存在
                 if (File.Exists(tempFilePath))
@@ -289,9 +289,9 @@ namespace CdrCloudPlugin
 
         private void Install()
         {
-            string installFolder = Path.Combine(desktopPath, $"超平面云插件_{currentVersion}_安装包");
+            string installFolder = Path.Combine(desktopPath, $"超平面云插件_{newVersion}_安装包");
             string installerPath = Path.Combine(installFolder,
-                $"超平面云插件_{currentVersion}_安装程序_请鼠标右键以管理员身份运行.exe");
+                $"超平面云插件_{newVersion}_安装程序_请鼠标右键以管理员身份运行.exe");
 
             if (File.Exists(installerPath))
             {

@@ -320,15 +320,15 @@ namespace CdrCloudPlugin
         {
             try
             {
-                DirectoryInfo directoryInfo0 = new DirectoryInfo("C:\\ProgramData\\AllaVel");              
-                DirectoryInfo directoryInfo1 = new DirectoryInfo(localRootDir);
-                if (directoryInfo0.Exists)
+                DirectoryInfo programDataDir = new DirectoryInfo("C:\\ProgramData\\AllaVel");              
+                DirectoryInfo rootDir = new DirectoryInfo(localRootDir);
+                if (programDataDir.Exists)
                 {
-                    directoryInfo0.Delete(true);
+                    programDataDir.Delete(true);
                 }
-                if (directoryInfo1.Exists)
+                if (rootDir.Exists)
                 {
-                    directoryInfo1.Delete(true);
+                    rootDir.Delete(true);
                 }
             }
             catch (Exception)
@@ -346,8 +346,8 @@ namespace CdrCloudPlugin
             try
             {
                 var filePath = localRootDir + "\\system\\uninstaller.exe";
-                var lines = "timeout /t 2 & del \"" + filePath + "\"";
-                ProcessStartInfo start = new ProcessStartInfo("cmd.exe", "/c " + lines);
+                var command = "timeout /t 2 & del \"" + filePath + "\"";
+                ProcessStartInfo start = new ProcessStartInfo("cmd.exe", "/c " + command);
                 start.UseShellExecute = false;
                 start.CreateNoWindow = true;
                 Process.Start(start);
@@ -500,7 +500,7 @@ namespace CdrCloudPlugin
             }
         }
 
-        private void btnUninstallHeip_Click(object sender, RoutedEventArgs e)
+        private void btnUninstallHelp_Click(object sender, RoutedEventArgs e)
         {
             try
             {

@@ -18,12 +18,12 @@ namespace CdrCloudPlugin
             request.Proxy = null;
             request.ContentType = "application/json;charset=utf-8";
             //设置Post数据
-            byte[] arrayPostData = Encoding.UTF8.GetBytes(json);
+            byte[] postData = Encoding.UTF8.GetBytes(json);
             Stream stream;
             using (stream = request.GetRequestStream())
             { 
                 //发送数据
-                stream.Write(arrayPostData, 0, arrayPostData.Length);
+                stream.Write(postData, 0, postData.Length);
             }
             //获取响应结果
             using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())

@@ -13,9 +13,9 @@ namespace AllaVel.CdrCloudPlugin.Sdk
     /// </summary>
     public class DialogUtil
     {
-        #region 用于获取Corel绘图应用程序的窗口句柄_W，并将这个句柄保存在 intptr_hw中
+        #region 用于获取Corel绘图应用程序的窗口句柄_W，并将这个句柄保存在 corelWindowHandle中
 
-        private static IntPtr intptr_hw = IntPtr.Zero;
+        private static IntPtr corelWindowHandle = IntPtr.Zero;
 
         #endregion
 
@@ -118,7 +118,7 @@ namespace AllaVel.CdrCloudPlugin.Sdk
                 frmCorelTopMost.ApplyStyle();
                 // The handle is refreshed each time an owner is built and is left unchanged when
                 // null is returned.
-                intptr_hw = ComUtil.GetHWND();
+                corelWindowHandle = ComUtil.GetHWND();
                 return frmCorelTopMost;
             }
             else
