@@ -148,7 +148,7 @@ namespace CdrCloudPlugin
                                     dto.programPath = programPath;
 
                                     ListBoxItem row = new ListBoxItem();
-                                    row.Tag = (object)dto;
+                                    row.Tag = dto;
                                     row.Margin = new Thickness(5, 5, 5, 0);
                                     row.VerticalAlignment = VerticalAlignment.Center;
                                     row.VerticalContentAlignment = VerticalAlignment.Center;
@@ -201,7 +201,7 @@ namespace CdrCloudPlugin
 
                                     // A version that already has the plug-in folder under Addons
                                     // starts out checked.
-                                    if (Directory.Exists(programPath + "\\Addons\\CdrCloudPlugin"))
+                                    if (Directory.Exists(programPath + CcpPathConstant.CCP_FOLDER_NAME))
                                     {
                                         chk.IsChecked = true;
                                     }
@@ -339,8 +339,6 @@ namespace CdrCloudPlugin
                     MsgUtil.Error("文件或目录不存在：" + filePath);
                     return;
                 }
-
-                string folderPath = Path.GetDirectoryName(filePath);
 
                 // 打开Windows资源管理器并选择该文件
                 Process.Start("explorer.exe", $"/select,\"{filePath}\"");

@@ -110,7 +110,7 @@ namespace CdrCloudPlugin
         /// </summary>
         public static string GetOsCurrentUsername()
         {
-            return Environment.UserName.ToString();
+            return Environment.UserName;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace CdrCloudPlugin
 {
@@ -13,8 +14,8 @@ namespace CdrCloudPlugin
         {
             // int.Parse throws on non-numeric parts, empty parts such as "1..2", or values that
             // overflow; null input throws too.
-            var v1 = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(version1.Split('.'), int.Parse));
-            var v2 = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(version2.Split('.'), int.Parse));
+            var v1 = version1.Split('.').Select(int.Parse).ToArray();
+            var v2 = version2.Split('.').Select(int.Parse).ToArray();
 
             int maxLength = Math.Max(v1.Length, v2.Length);
             for (int i = 0; i < maxLength; i++)

@@ -35,9 +35,8 @@ namespace CdrCloudPlugin
             }
             cmdBuilder.Append(cmd);
             
-            var text = cmdBuilder.ToString();
             // WriteAllText writes UTF-8 without a BOM, which matches code page 65001.
-            File.WriteAllText(tempFile, text);
+            File.WriteAllText(tempFile, cmdBuilder.ToString());
 
             var process = new Process();
             var fileInfo = new FileInfo(tempFile);

@@ -27,7 +27,7 @@ namespace CdrCloudPlugin
                 itemChild = VisualTreeHelper.GetChild(parentObj, i);
                 // The exact runtime type must equal typename, so subclasses of it are skipped even
                 // though they are T.
-                if (itemChild is T && ((T)itemChild).GetType() == typename)
+                if (itemChild is T && itemChild.GetType() == typename)
                 {
                     childList.Add((T)itemChild);
                 }

@@ -347,13 +347,11 @@ public partial class BoxedValues
                 case TypeCode.Int32:
                 {
                     // Signed underlying types up to 32 bits are widened to int, keeping the sign.
-                    int enumToint = Convert.ToInt32(value);
-                    return new Int32Value(enumToint);
+                    return new Int32Value(Convert.ToInt32(value));
                 }
                 case TypeCode.Int64:
                 {
-                    long enumToint64 = Convert.ToInt64(value);
-                    return new LongValue(enumToint64);
+                    return new LongValue(Convert.ToInt64(value));
                 }
                 case TypeCode.Byte:
                 case TypeCode.UInt16:
@@ -361,15 +359,13 @@ public partial class BoxedValues
                 {
                     // Unsigned underlying types up to 32 bits are kept by bit pattern. A uint of
                     // 4294967295 is stored as Int32Value -1.
-                    uint enumTouint = Convert.ToUInt32(value);
-                    return new Int32Value((int)enumTouint);
+                    return new Int32Value((int)Convert.ToUInt32(value));
                 }
                 case TypeCode.UInt64:
                 {
-                    ulong enumTouint64 = Convert.ToUInt64(value);
                     // A ulong is reinterpreted as long, so values above long.MaxValue become
                     // negative.
-                    return new LongValue((long)enumTouint64);
+                    return new LongValue((long)Convert.ToUInt64(value));
                 }
                 default:
                     // Enums with any other type code are rejected.
@@ -478,7 +474,7 @@ public partial class BoxedValues
         {
             // Every pushed value is normalized through ToStackValue, so bools and chars are stored
             // as Int32Value and objects as PointerValue.
-            items.Add((IValue)value.ToStackValue());
+            items.Add(value.ToStackValue());
         }
 
         public ValueStack()
@@ -734,8 +730,7 @@ public partial class BoxedValues
 
         public static IValue Negate(IValue value)
         {
-            double negateA = -value.ToDouble();
-            return new DoubleValue(negateA);
+            return new DoubleValue(-value.ToDouble());
         }
 
         public override sbyte ToSByte()
@@ -747,12 +742,9 @@ public partial class BoxedValues
 
         public static IValue Remainder(IValue left, IValue right)
         {
-            double a = left.ToDouble();
-            double b = right.ToDouble();
             // The % operator keeps the sign of the dividend. A zero divisor yields NaN rather than
             // throwing.
-            double modResult = a % b;
-            return new DoubleValue(modResult);
+            return new DoubleValue(left.ToDouble() % right.ToDouble());
         }
 
         public override ushort ToUInt16()

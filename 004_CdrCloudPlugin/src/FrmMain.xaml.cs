@@ -74,8 +74,7 @@ namespace CdrCloudPlugin
         {
             
             int totalChar = txtReason.Text.Length;
-            string totalCharText = totalChar.ToString() + "/200";
-            lblTotalChar.Content = totalCharText;
+            lblTotalChar.Content = totalChar + "/200";
             if (totalChar >= 200)
             {
                 txtReason.Text = txtReason.Text.Substring(0, 200);
@@ -402,7 +401,7 @@ namespace CdrCloudPlugin
                 // Local time with no zone offset.
                 jsonText += "\"uninstallTime\":\"" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\"";
                 jsonText += "}";
-                string responseJsonText = HttpRequestUtil.PostJson(API_URL, jsonText);
+                HttpRequestUtil.PostJson(API_URL, jsonText);
             }
             catch (Exception)
             {

@@ -19,8 +19,7 @@ namespace CdrCloudPlugin
             request.ContentType = "application/json;charset=utf-8";
             //设置Post数据
             byte[] postData = Encoding.UTF8.GetBytes(json);
-            Stream stream;
-            using (stream = request.GetRequestStream())
+            using (Stream stream = request.GetRequestStream())
             { 
                 //发送数据
                 stream.Write(postData, 0, postData.Length);

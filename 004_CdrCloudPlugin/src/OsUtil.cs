@@ -79,7 +79,7 @@ namespace CdrCloudPlugin
 
         public static string GetOsCurrentUsername()
         {
-            return Environment.UserName.ToString();
+            return Environment.UserName;
         }
 
         public static string GetSystemDrive()
@@ -105,8 +105,7 @@ namespace CdrCloudPlugin
             // Reads the 32-bit registry view. Throws if the key or the Release value is missing.
             using (RegistryKey ndpKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32).OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"))
             {
-                int releaseKey = Int32.Parse(ndpKey.GetValue("Release").ToString());
-                return releaseKey;
+                return Int32.Parse(ndpKey.GetValue("Release").ToString());
             }               
         }
 
